@@ -22,8 +22,9 @@ namespace MDT4000DotNetInterface
         private PtdInstrumentInfo _instrumentInfo;
 
         /// <summary>
-        /// Both maps are built empty, so QueryInstrument throws KeyNotFoundException for every
-        /// setting until entries are added.
+        /// The get map gives each setting that can be queried its query message; the set map is
+        /// built empty, and QueryInstrument throws KeyNotFoundException for a setting that the get
+        /// map lacks.
         /// </summary>
         private Dictionary<MDT4000Setting, MessageNumberEnum> _getSettingMap;
         private Dictionary<MDT4000Setting, MessageNumberEnum> _setSettingMap;
@@ -31,6 +32,13 @@ namespace MDT4000DotNetInterface
         private Dictionary<MDT4000Setting, MessageNumberEnum> buildGetSettingMap()
         {
             Dictionary<MDT4000Setting, MessageNumberEnum> getSettingsMap = new Dictionary<MDT4000Setting, MessageNumberEnum>();
+
+            getSettingsMap.Add( MDT4000Setting.GET_MOVING, MessageNumberEnum.MSG_GET_MOVING );
+            getSettingsMap.Add( MDT4000Setting.GET_POSITION, MessageNumberEnum.MSG_GET_POSITION );
+            getSettingsMap.Add( MDT4000Setting.SETTING_MAX_TORQUE_NM, MessageNumberEnum.MSG_GET_MAX_TORQUE );
+            getSettingsMap.Add( MDT4000Setting.SETTING_STEP_SIZE_DEG, MessageNumberEnum.MSG_GET_STEP_SIZE );
+            getSettingsMap.Add( MDT4000Setting.SETTING_STEP_ACCELERATION_DEG_PER_SEC_SQUARED, MessageNumberEnum.MSG_GET_STEP_ACCELERATION );
+            getSettingsMap.Add( MDT4000Setting.SETTING_STEP_SPEED_DEG_PER_SEC, MessageNumberEnum.MSG_GET_STEP_SPEED );
 
             return getSettingsMap;
         }

@@ -27,5 +27,11 @@ namespace MDT4000DotNetInterface
         /// comma.
         /// </summary>
         MSG_GET_SCREEN_PIXEL,											// START_OF_MESSAGE_BYTE, messageType = 13, numPayloadBytes = N = 8, payLoad[8], END_OF_MESSAGE_BYTE, 0x3A
+        MSG_GET_MOVING,													// START_OF_MESSAGE_BYTE, messageType = 14, numPayloadBytes = 0, END_OF_MESSAGE_BYTE, 0x3A
+        MSG_GET_POSITION,												// START_OF_MESSAGE_BYTE, messageType = 15, numPayloadBytes = 0, END_OF_MESSAGE_BYTE, 0x3A
+        MSG_GET_MAX_TORQUE,												// START_OF_MESSAGE_BYTE, messageType = 16, numPayloadBytes = 0, END_OF_MESSAGE_BYTE, 0x3A
+        MSG_GET_STEP_SIZE,												// START_OF_MESSAGE_BYTE, messageType = 17, numPayloadBytes = 0, END_OF_MESSAGE_BYTE, 0x3A
+        MSG_GET_STEP_ACCELERATION,										// START_OF_MESSAGE_BYTE, messageType = 18, numPayloadBytes = 0, END_OF_MESSAGE_BYTE, 0x3A
+        MSG_GET_STEP_SPEED,												// START_OF_MESSAGE_BYTE, messageType = 19, numPayloadBytes = 0, END_OF_MESSAGE_BYTE, 0x3A
 	};
 }
