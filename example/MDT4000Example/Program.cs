@@ -7,7 +7,7 @@ namespace MDT4000Example
 {
 	/// <summary>
 	/// Connects to an MDT-4000 on the port given as the argument, or finds one when there is none,
-	/// and moves it.
+	/// moves it and saves its screen to screen.png.
 	/// </summary>
 	public static class Program
 	{
@@ -35,6 +35,9 @@ namespace MDT4000Example
 			Console.WriteLine( "GotoAbsPosition(45, CW): {0}", instrument.GotoAbsPosition( 45, RotationDirection.CW ) );
 			WaitWhileMoving( instrument );
 			Console.WriteLine( "Position: {0}", instrument.GetCurrentPosition_absDeg() );
+
+			Console.WriteLine( "QueryInstrument(SETTING_STEP_SIZE_DEG): {0}", instrument.QueryInstrument( MDT4000Setting.SETTING_STEP_SIZE_DEG ) );
+			instrument.SaveScreenCaptureToFile( "screen.png" );
 		}
 
 		private static void WaitWhileMoving( MDT4000Control instrument )

@@ -20,6 +20,8 @@ namespace MDT4000Stub
 
 		public Settings Current = FactorySettings;
 
+		public Settings PowerOn = FactorySettings;
+
 		private readonly string _linkPath;
 		private readonly int _master;
 		private readonly int _slave;
@@ -32,6 +34,10 @@ namespace MDT4000Stub
 		private double _moveFrom, _moveDistance, _moveTarget;
 		private int _moveSign;
 		private readonly Stopwatch _moveClock = new Stopwatch();
+
+		private int _screenWidth = 128, _screenHeight = 64, _screenDepth = 1;
+		private ushort[] _screen = new ushort[ 128 * 64 ];
+		private bool _capturing;
 
 		/// <summary>
 		/// Opens the pseudo-terminal and links linkPath to it; nothing answers until Start().
@@ -64,16 +70,38 @@ namespace MDT4000Stub
 			_thread.Start();
 		}
 
-		public void Dispose()
+		/// <summary>
+		/// Stops answering; the pseudo-terminal stays open until Dispose().
+		/// </summary>
+		public void Stop()
 		{
 			_stopping = true;
 			_thread?.Join();
+		}
+
+		public void Dispose()
+		{
+			Stop();
 			close( _slave );
 			close( _master );
 			File.Delete( _linkPath );
 		}
 
-		private void Send( byte[] bytes )
+		/// <summary>
+		/// Holds a screen of width x height pixels, row by row, one value each at the given depth.
+		/// </summary>
+		public void SetScreen( int width, int height, int depth, ushort[] pixels )
+		{
+			_screenWidth = width;
+			_screenHeight = height;
+			_screenDepth = depth;
+			_screen = pixels;
+		}
+
+		/// <summary>
+		/// Sends the bytes to the host as they are.
+		/// </summary>
+		public void Send( byte[] bytes )
 		{
 			write( _master, bytes, (IntPtr)bytes.Length );
 		}
@@ -135,9 +163,46 @@ namespace MDT4000Stub
 			{
 				case MessageNumberEnum.MSG_GET_CHASSIS_MODEL_NUMBER:
 					return "MODEL=MDT-4000";
+				case MessageNumberEnum.MSG_RESTORE_FACTORY_DEFAULTS:
+					Current = FactorySettings;
+					return "TransactionDone";
+				case MessageNumberEnum.MSG_SAVE_DEFAULTS:
+					PowerOn = Current;
+					return "TransactionDone";
+				case MessageNumberEnum.MSG_SET_SCREEN_CAPTURE_STATE:
+					_capturing = payload == "1";
+					return "TransactionDone";
+				case MessageNumberEnum.MSG_GET_SCREEN_IMAGE_FORMAT:
+					return string.Format( "FMT={0},{1},{2}", _screenWidth, _screenHeight, _screenDepth );
+				case MessageNumberEnum.MSG_GET_SCREEN_PIXEL:
+					return Pixel( payload.Split( ',' ) );
+				case MessageNumberEnum.MSG_GET_MOVING:
+					return "MOVING=" + ( IsMoving() ? "YES" : "NO" );
+				case MessageNumberEnum.MSG_GET_POSITION:
+					return "POSITION=" + Format( Position() );
+				case MessageNumberEnum.MSG_GET_MAX_TORQUE:
+					return "TORQUE=" + Format( Current.Torque );
+				case MessageNumberEnum.MSG_GET_STEP_SIZE:
+					return "STEPSIZE=" + Format( Current.StepSize );
+				case MessageNumberEnum.MSG_GET_STEP_ACCELERATION:
+					return "ACCELERATION=" + Format( Current.Acceleration );
+				case MessageNumberEnum.MSG_GET_STEP_SPEED:
+					return "SPEED=" + Format( Current.Speed );
 				default:
 					return "ERROR";
 			}
+		}
+
+		// Pixels are read only while screen capture is on; the payload is "xxx,yyy,".
+		private string Pixel( string[] coordinates )
+		{
+			int x, y;
+			if ( !_capturing || coordinates.Length < 2 || !int.TryParse( coordinates[ 0 ], out x ) || !int.TryParse( coordinates[ 1 ], out y )
+				|| x < 0 || x >= _screenWidth || y < 0 || y >= _screenHeight )
+			{
+				return "ERROR";
+			}
+			return "PIX=" + _screen[ y * _screenWidth + x ];
 		}
 
 		private string Answer( string command )
