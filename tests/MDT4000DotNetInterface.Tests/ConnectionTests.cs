@@ -41,6 +41,9 @@ namespace MDT4000DotNetInterface.Tests
 				Assert.Equal( path, control.GetInstrumentSerialPort().PortName );
 				Assert.Equal( "MDT-4000", control.getInstrumentInfo().ModelString );
 				control.GetInstrumentSerialPort().Close();
+
+				Environment.SetEnvironmentVariable( "PTD_SERIAL_PORTS", StubConnection.NewPortPath() );
+				Assert.Null( new MDT4000Control().GetInstrumentSerialPort() );
 			}
 			finally
 			{
