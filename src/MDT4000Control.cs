@@ -446,8 +446,8 @@ namespace MDT4000DotNetInterface
 		}
 
 		/// <summary>
-		/// Loops with no limit until a reply containing "TransactionDone" arrives; read timeouts
-		/// are swallowed and retried, so it hangs if that reply never comes.
+		/// Reads replies until one containing "TransactionDone" arrives; a read timeout throws to
+		/// the caller.
 		/// </summary>
 		void _waitForInstrumentToReportTransactionDone()
 		{
@@ -456,16 +456,10 @@ namespace MDT4000DotNetInterface
 			{
 				System.Threading.Thread.Sleep(100);	// Even on a 1MHz Arduino, waiting 100ms is long enough for a flash page erase operation.
 
-				try
+				if (_instrumentSerialPort.ReadTo(":").Contains("TransactionDone"))
 				{
-					if (_instrumentSerialPort.ReadTo(":").Contains("TransactionDone"))
-					{
-						done = true;
-						break;  // safety valve against unintended infinite loops
-					}
-				}
-				catch (Exception)
-				{
+					done = true;
+					break;  // safety valve against unintended infinite loops
 				}
 			}
 		}

@@ -1,6 +1,8 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Text;
+using System.Threading.Tasks;
 using MDT4000DotNetInterface;
 using Xunit;
 
@@ -32,6 +34,11 @@ namespace MDT4000DotNetInterface.Tests
 			connection.Control.RestoreFactoryDefaults();
 
 			Assert.Equal( 50, connection.Control.GetMaxTorque_percent() );
+
+			connection.Instrument.Stop();
+			Task<Exception> restore = Task.Run( () => Record.Exception( connection.Control.RestoreFactoryDefaults ) );
+			Assert.True( restore.Wait( 5000 ), "still waiting for TransactionDone" );
+			Assert.IsType<TimeoutException>( restore.Result );
 		}
 
 		[Fact]
