@@ -2,6 +2,7 @@ using System;
 using System.IO.Ports;
 using System.Text;
 using System.Drawing;
+using System.Globalization;
 using System.Collections.Generic;
 using PtdCommonDotNet;
 
@@ -550,7 +551,7 @@ namespace MDT4000DotNetInterface
             
             // A reply that does not parse leaves 0, so a bad reply can't be told apart from a
             // reading of 0.
-            double.TryParse(queryResult, out returnValue);
+            double.TryParse(queryResult, CultureInfo.InvariantCulture, out returnValue);
             
 
             return returnValue;
@@ -573,7 +574,7 @@ namespace MDT4000DotNetInterface
 
             string queryResult = _sendCommand( "GET TORQUE", _instrumentSerialPort );
 
-            double.TryParse( queryResult, out returnValue );
+            double.TryParse( queryResult, CultureInfo.InvariantCulture, out returnValue );
 
             // Casting to int truncates the reply, so 37.9 becomes 37.
             return (int)returnValue;
@@ -599,7 +600,7 @@ namespace MDT4000DotNetInterface
 
             string queryResult = _sendCommand("GET STEPSIZE", _instrumentSerialPort);
 
-            double.TryParse(queryResult, out returnValue);
+            double.TryParse(queryResult, CultureInfo.InvariantCulture, out returnValue);
 
 
             return returnValue;
@@ -608,8 +609,7 @@ namespace MDT4000DotNetInterface
 
         public CommandResultEnum SetStepSize( double stepSize )
         {
-            // ToString uses the current culture, so a comma may be sent as the decimal separator.
-            string stepSizeString = stepSize.ToString();
+            string stepSizeString = stepSize.ToString( CultureInfo.InvariantCulture );
             StringBuilder setCommand = new StringBuilder( "SET STEPSIZE " );
 
             setCommand.Append( stepSizeString );
@@ -656,7 +656,7 @@ namespace MDT4000DotNetInterface
             double tempAbsPos = Math.Abs( targetAbsPosition );
 
             // Rounded to one decimal, so 12.34 is sent as "12.3".
-            string action_param_string = string.Format( "{0:0.0}", tempAbsPos );
+            string action_param_string = string.Format( CultureInfo.InvariantCulture, "{0:0.0}", tempAbsPos );
 
             StringBuilder setCommand = new StringBuilder();
 
@@ -687,7 +687,7 @@ namespace MDT4000DotNetInterface
 
             double tempAbsPos = Math.Abs( targetAbsPosition );
 
-            string action_param_string = string.Format( "{0:0.0}", tempAbsPos );
+            string action_param_string = string.Format( CultureInfo.InvariantCulture, "{0:0.0}", tempAbsPos );
 
             StringBuilder setCommand = new StringBuilder();
             setCommand.Append( "GOTO SHORT " );

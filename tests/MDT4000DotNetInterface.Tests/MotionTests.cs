@@ -1,3 +1,4 @@
+using System.Globalization;
 using MDT4000DotNetInterface;
 using Xunit;
 
@@ -21,6 +22,7 @@ namespace MDT4000DotNetInterface.Tests
 		[Fact]
 		public void StepsByTheStepSizeEitherWay()
 		{
+			CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo( "de-DE" );
 			using StubConnection connection = new StubConnection();
 			MDT4000Control control = connection.Control;
 
@@ -44,6 +46,7 @@ namespace MDT4000DotNetInterface.Tests
 		[Fact]
 		public void MovesStopsAndGoesToPositions()
 		{
+			CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo( "de-DE" );
 			using StubConnection connection = new StubConnection();
 			MDT4000Control control = connection.Control;
 
