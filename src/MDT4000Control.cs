@@ -2,6 +2,7 @@ using System;
 using System.IO.Ports;
 using System.Text;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.Collections.Generic;
 using PtdCommonDotNet;
@@ -259,7 +260,7 @@ namespace MDT4000DotNetInterface
 			int ySize = int.Parse( parsedTokens[ 1 ] );
 			int colorDepth = int.Parse( parsedTokens[ 2 ] );
 
-			Bitmap screenShot = new Bitmap(xSize, ySize);
+			using Bitmap screenShot = new Bitmap(xSize, ySize);
 
 			System.Console.WriteLine("Capturing screen image.");
 
@@ -330,17 +331,17 @@ namespace MDT4000DotNetInterface
 
 			string filenameWithoutExtension = System.IO.Path.GetFileNameWithoutExtension(filename);
 
-			// Without an extension ".bmp" is added, but Bitmap.Save(string) still writes PNG,
-			// whatever the name.
+			// Without an extension ".bmp" is added; a ".bmp" name is written as BMP, any other as PNG.
 			if (string.IsNullOrEmpty(System.IO.Path.GetExtension(filename)))
 			{
 				filename += ".bmp";
 			}
+			ImageFormat imageFormat = string.Equals(System.IO.Path.GetExtension(filename), ".bmp", StringComparison.OrdinalIgnoreCase) ? ImageFormat.Bmp : ImageFormat.Png;
 
 			try
 			{
 				System.Console.WriteLine("Saving screen image to: {0}", filename);
-				screenShot.Save(filename);
+				screenShot.Save(filename, imageFormat);
 			}
 			catch (System.Exception)
 			{
@@ -431,13 +432,13 @@ namespace MDT4000DotNetInterface
 
 			try
 			{
-				// On failure the response stays null and the IndexOf below throws
-				// NullReferenceException.
+				// On failure the error is reported and the exception passed to the caller.
 				pixelValueResponse = _instrumentSerialPort.ReadTo(":");
 			}
 			catch ( Exception )
 			{
 				Console.WriteLine( "ERROR - unable to get pixel {0}, {1}", x, y );
+				throw;
 			}
 
 			int index = pixelValueResponse.IndexOf('=');
