@@ -14,9 +14,6 @@ namespace MDT4000DotNetInterface
     {
         // Used by parsing utility methods.
 		private const int NUM_BYTES_FOR_FLOAT_VALUE = 7;
-		/// <summary>
-		/// Not referenced by any shown method.
-		/// </summary>
 		private const string FLOAT_FORMAT_STRING = "%07.0f";   // hardcoded according to instrument port specification
         private const int MICROCHIP_USB_VID = 1240;   // Microchip Technology vendor ID
 
@@ -469,9 +466,6 @@ namespace MDT4000DotNetInterface
         // The _sendCommand() method sends a command via the serial port that is used to communicate with the MDT-4000
         // and returns the instrument's response up to the terminating null character.
 
-        /// <summary>
-        /// REUSED
-        /// </summary>
         private string _sendCommand( string cmdString, SerialPort comPort )
         {
             string returnString;
