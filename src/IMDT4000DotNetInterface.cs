@@ -39,9 +39,9 @@ namespace MDT4000DotNetInterface
 
         int    GetMaxTorque_percent();
         /// <summary>
-        /// The value is sent as a whole-number percentage despite the parameter name.
+        /// The value is sent as a whole-number percentage.
         /// </summary>
-        CommandResultEnum SetMaxTorque_percent( int torque_Nm );
+        CommandResultEnum SetMaxTorque_percent( int torque_percent );
 
         double GetStepSize();
         CommandResultEnum SetStepSize( double stepSize_deg );

@@ -87,17 +87,17 @@ namespace MDT4000DotNetInterface
             {
                 if ( portEntry != null )
                 {
-                    string modeNumberString = PtdInstrumentInfo.getModelString( portEntry );
+                    string modelNumberString = PtdInstrumentInfo.getModelString( portEntry );
 
-                    if ( !string.IsNullOrEmpty( modeNumberString ) )
+                    if ( !string.IsNullOrEmpty( modelNumberString ) )
                     {
                         // The model reply looks like "key=value"; with no '=', IndexOf gives -1
                         // and the whole string is kept.
-                        modeNumberString = modeNumberString.Substring( modeNumberString.IndexOf( '=' ) + 1 );
-                        modeNumberString = modeNumberString.Trim();
+                        modelNumberString = modelNumberString.Substring( modelNumberString.IndexOf( '=' ) + 1 );
+                        modelNumberString = modelNumberString.Trim();
                     }
 
-                    if ( string.Compare( modeNumberString, MODEL_NUMBER_STRING ) == 0 )
+                    if ( string.Compare( modelNumberString, MODEL_NUMBER_STRING ) == 0 )
                     {
                         _instrumentSerialPort = portEntry;
 
@@ -170,23 +170,23 @@ namespace MDT4000DotNetInterface
         /// <summary>
         /// Sends a standard inquiry command, returns the result string
         /// </summary>
-        public string QueryInstrument( MDT4000Setting queryEnum )
+        public string QueryInstrument( MDT4000Setting whichSetting )
         {
             string result = "";
 
-            MessageNumberEnum messageTypeKey = getQueryMessageNumberEnumForSetting( queryEnum );
+            MessageNumberEnum messageTypeKey = getQueryMessageNumberEnumForSetting( whichSetting );
 
             // Framed commands carry the type as an ASCII digit offset from '0', so type 12 is sent
             // as '<'.
             char messageType = (char)( 0x30 + (byte)messageTypeKey );
 
             // '0' is the payload length, so the frame has no payload bytes.
-            char num = '0';
+            char numPayloadBytes = '0';
 
             StringBuilder queryStr = new StringBuilder();
             queryStr.Append( '#' );
             queryStr.Append( messageType );
-            queryStr.Append( num );
+            queryStr.Append( numPayloadBytes );
             queryStr.Append( ':' );
 
             // Clearing both buffers first keeps a stale reply from being read as this one's
@@ -215,12 +215,12 @@ namespace MDT4000DotNetInterface
 		{
 			char messageType = (char)( 0x30 + (byte)MessageNumberEnum.MSG_RESTORE_FACTORY_DEFAULTS );
 
-			char num = '0';
+			char numPayloadBytes = '0';
 
 			StringBuilder cmdStrBuilder = new StringBuilder( );
 			cmdStrBuilder.Append( '#' );
 			cmdStrBuilder.Append( messageType );
-			cmdStrBuilder.Append( num );
+			cmdStrBuilder.Append( numPayloadBytes );
 			cmdStrBuilder.Append( ':' );
 
 			sendCommandToInstrument(cmdStrBuilder.ToString());
@@ -233,12 +233,12 @@ namespace MDT4000DotNetInterface
 		{
 			char messageType = (char)( 0x30 + (byte)MessageNumberEnum.MSG_SAVE_DEFAULTS );
 
-			char num = '0';
+			char numPayloadBytes = '0';
 
 			StringBuilder cmdStrBuilder = new StringBuilder();
 			cmdStrBuilder.Append('#');
 			cmdStrBuilder.Append(messageType);
-			cmdStrBuilder.Append(num);
+			cmdStrBuilder.Append(numPayloadBytes);
 			cmdStrBuilder.Append(':');
 
 			sendCommandToInstrument(cmdStrBuilder.ToString());
@@ -351,12 +351,12 @@ namespace MDT4000DotNetInterface
 			char messageType = (char)( 0x30 + (byte)MessageNumberEnum.MSG_SET_SCREEN_CAPTURE_STATE );
 
 			// Payload length is one byte, the '1' or '0' state character that follows.
-			char num = '1';
+			char numPayloadBytes = '1';
 
 			StringBuilder cmdStrBuilder = new StringBuilder();
 			cmdStrBuilder.Append('#');
 			cmdStrBuilder.Append(messageType);
-			cmdStrBuilder.Append(num);
+			cmdStrBuilder.Append(numPayloadBytes);
 			if (newState)
 			{
 				cmdStrBuilder.Append('1');
@@ -380,12 +380,12 @@ namespace MDT4000DotNetInterface
 
 			char messageType = (char)( 0x30 + (byte)messageTypeKey );
 
-			char num = '0';
+			char numPayloadBytes = '0';
 
 			StringBuilder queryStr = new StringBuilder();
 			queryStr.Append('#');
 			queryStr.Append(messageType);
-			queryStr.Append(num);
+			queryStr.Append(numPayloadBytes);
 			queryStr.Append(':');
 
 			_instrumentSerialPort.DiscardInBuffer();
@@ -576,9 +576,9 @@ namespace MDT4000DotNetInterface
         }
 
 
-        public CommandResultEnum SetMaxTorque_percent( int torque_Nm )
+        public CommandResultEnum SetMaxTorque_percent( int torque_percent )
         {
-            string torqueString = torque_Nm.ToString();
+            string torqueString = torque_percent.ToString();
             StringBuilder setCommand = new StringBuilder( "SET TORQUE " );
 
             setCommand.Append( torqueString );
