@@ -376,9 +376,7 @@ namespace MDT4000DotNetInterface
 		{
 			string result = "";
 
-			MessageNumberEnum messageTypeKey = MessageNumberEnum.MSG_GET_SCREEN_IMAGE_FORMAT;
-
-			char messageType = (char)( 0x30 + (byte)messageTypeKey );
+			char messageType = (char)( 0x30 + (byte)MessageNumberEnum.MSG_GET_SCREEN_IMAGE_FORMAT );
 
 			char numPayloadBytes = '0';
 
